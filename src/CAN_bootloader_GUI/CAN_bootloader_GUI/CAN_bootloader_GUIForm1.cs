@@ -56,7 +56,6 @@ namespace CAN_bootloader_GUI
         private void comboBoxCOM_SelectedIndexChanged(object sender, EventArgs e)
         {
  
-              comboBoxCOM.SelectedIndex = portList.Length - 1;
               if (serialPort1.IsOpen == false)
               {
                   serialPort1.PortName = portList[comboBoxCOM.SelectedIndex];
