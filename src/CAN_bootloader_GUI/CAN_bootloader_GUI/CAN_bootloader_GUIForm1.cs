@@ -346,7 +346,7 @@ namespace CAN_bootloader_GUI
                 record = GetS(S19, indexptr); 
                 reclen = GetSpair(S19, indexptr);//check length to build the right command
                 recref = reclen;
-                reclen -= 0x05;
+                reclen -= (byte)(record - 0x2E); //less 1,2 or 3 address bytes + 1 and the checksum
 
                 switch (record)
                 {
