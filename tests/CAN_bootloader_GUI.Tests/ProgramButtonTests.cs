@@ -19,7 +19,6 @@ namespace CAN_bootloader_GUI.Tests
     {
         private static readonly string Port = Environment.GetEnvironmentVariable("DEVICE_PORT") ?? "/dev/ttyACM0";
         private const string S3File = "S0060000686472BB\nS31500002000101112131415161718191A1B1C1D1E1F52\nS30900002010DEADBEEF8E\nS70500002000DA";
-        private const string S1File = "S10B30000102030405060708A0\nS9033000CC";
         private readonly ProgramButton form = new ProgramButton();
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
         private readonly List<string> messages = new List<string>();
@@ -82,6 +81,14 @@ namespace CAN_bootloader_GUI.Tests
             Assert.Equal(new[] { "the port is opened!" }, Click("VCOMopen"));
         }
 
+        private void ProgramAndVerify(string srec)
+        {
+            OpenDevice();
+            OpenSrec(srec);
+            Assert.Equal(new[] { "Succesfully programmed!!!" }, Click("ProgramB"));
+            Assert.Equal(new[] { "Verify Succeded!!!" }, Click("Verify"));
+        }
+
         [Fact]
         public void StartShowsTheWindowWithItsPictureAndIconAndListsTheSerialPorts()
         {
@@ -122,19 +129,13 @@ namespace CAN_bootloader_GUI.Tests
         [Fact]
         public void ProgramThenVerifySucceed()
         {
-            OpenDevice();
-            OpenSrec(S3File);
-            Assert.Equal(new[] { "Succesfully programmed!!!" }, Click("ProgramB"));
-            Assert.Equal(new[] { "Verify Succeded!!!" }, Click("Verify"));
+            ProgramAndVerify(S3File);
         }
 
         [Fact]
         public void VerifyComparesEveryDataByteOfAnS1Record()
         {
-            OpenDevice();
-            OpenSrec(S1File);
-            Assert.Equal(new[] { "Succesfully programmed!!!" }, Click("ProgramB"));
-            Assert.Equal(new[] { "Verify Succeded!!!" }, Click("Verify"));
+            ProgramAndVerify("S10B30000102030405060708A0\nS9033000CC");
             OpenSrec("S10B300001020304050607EEBA\nS9033000CC\n");
             Assert.Equal(new[] { "Error at Verify!!" }, Click("Verify"));
         }
