@@ -32,6 +32,7 @@ int main(int argc, char **argv)
     char name[64];
     struct termios raw;
     unsigned char cmd, len, chk, sum, payload[256], reply[266];
+    const char *refused;
     unsigned int i, address, count, synced;
 
     if (argc != 2 || openpty(&port, &slave, name, NULL, NULL) != 0)
@@ -62,29 +63,29 @@ int main(int argc, char **argv)
         chk = next();
         for (i = 0; i < 4; i++)
             next();
-        sum = (unsigned char)~sum;
+        refused = chk == (unsigned char)~sum ? "" : ": wrong checksum, refused";
         address = len >= 4 ? (unsigned int)payload[0] << 24 | payload[1] << 16 | payload[2] << 8 | payload[3] : 0;
         switch (cmd)
         {
         case 0x01:
-            printf("erase%s\n", chk == sum ? "" : ": wrong checksum, refused");
-            if (chk == sum)
+            printf("erase%s\n", refused);
+            if (!*refused)
                 memset(flash, 0xFF, FLASH_SIZE);
-            ack(cmd, chk != sum);
+            ack(cmd, *refused != 0);
             break;
         case 0x04:
             printf("program %08X:", address);
             for (i = 4; i < len; i++)
                 printf(" %02X", payload[i]);
-            printf("%s\n", chk == sum ? "" : ": wrong checksum, refused");
-            for (i = 4; i < len && chk == sum; i++)
+            printf("%s\n", refused);
+            for (i = 4; i < len && !*refused; i++)
                 flash[(address + i - 4) % FLASH_SIZE] = payload[i];
-            ack(cmd, chk != sum);
+            ack(cmd, *refused != 0);
             break;
         case 0x06:
             count = len >= 8 ? payload[7] : 0;
-            printf("read %08X, %u bytes%s\n", address, count, chk == sum ? "" : ": wrong checksum, refused");
-            if (chk != sum)
+            printf("read %08X, %u bytes%s\n", address, count, refused);
+            if (*refused)
             {
                 ack(cmd, 1);
                 break;
