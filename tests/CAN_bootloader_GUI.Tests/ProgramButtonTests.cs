@@ -49,9 +49,13 @@ namespace CAN_bootloader_GUI.Tests
                 messages.Add((string)Field(box, box.GetType(), "msgbox_text"));
                 box.Close();
             }
+            if (fileToOpen == null)
+            {
+                return;
+            }
             object dialog = Field(form, typeof(ProgramButton), "openFD");
             ComboBox fileName = (ComboBox)Field(dialog, typeof(FileDialog), "fileNameComboBox");
-            if (fileToOpen != null && fileName.Visible)
+            if (fileName.Visible)
             {
                 fileName.Text = fileToOpen;
                 fileToOpen = null;
@@ -68,9 +72,9 @@ namespace CAN_bootloader_GUI.Tests
 
         private string OpenSrec(string text)
         {
-            fileToOpen = Path.GetTempFileName();
-            File.WriteAllText(fileToOpen, text);
-            string path = fileToOpen;
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, text);
+            fileToOpen = path;
             Click("Srecbutton");
             return path;
         }
@@ -136,7 +140,7 @@ namespace CAN_bootloader_GUI.Tests
         public void VerifyComparesEveryDataByteOfAnS1Record()
         {
             ProgramAndVerify("S10B30000102030405060708A0\nS9033000CC");
-            OpenSrec("S10B300001020304050607EEBA\nS9033000CC\n");
+            OpenSrec("S10B300001020304050607EEBA\nS9033000CC");
             Assert.Equal(new[] { "Error at Verify!!" }, Click("Verify"));
         }
 
