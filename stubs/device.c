@@ -1,6 +1,8 @@
 /* Stand-in for the CAN bootloader device, which these machines lack. It answers the frames that
    CAN_bootloader_GUI sends, on a pseudo-terminal linked as the port name it is given, from a 16 MiB
-   flash held in memory (addresses wrap at 16 MiB), and prints one line for each command it handles. */
+   flash held in memory (addresses wrap at 16 MiB), and prints one line for each command it handles.
+   As in flash, programming only clears bits: a program frame that would set one is refused until an
+   erase. A read's data follows its reply's first bytes a little later, as it comes over the bus. */
 #include <pty.h>
 #include <stdio.h>
 #include <string.h>
@@ -76,7 +78,11 @@ int main(int argc, char **argv)
         case 0x04:
             printf("program %08X:", address);
             for (i = 4; i < len; i++)
+            {
                 printf(" %02X", payload[i]);
+                if (!*refused && (flash[(address + i - 4) % FLASH_SIZE] & payload[i]) != payload[i])
+                    refused = ": not erased, refused";
+            }
             printf("%s\n", refused);
             for (i = 4; i < len && !*refused; i++)
                 flash[(address + i - 4) % FLASH_SIZE] = payload[i];
@@ -96,7 +102,9 @@ int main(int argc, char **argv)
                 sum += reply[6 + i] = flash[(address + i) % FLASH_SIZE];
             reply[6 + count] = ~sum;
             memcpy(reply + 7 + count, "\xAA\xAA\xAA\xAA", 4);
-            write(port, reply, 11 + count);
+            write(port, reply, 6);
+            usleep(20000);
+            write(port, reply + 6, 5 + count);
             break;
         case 0x07:
             printf("unsecure, key");

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -36,6 +37,9 @@ namespace CAN_bootloader_GUI.Tests
             timer.Dispose();
             form.Close();
         }
+
+        [DllImport("libc")]
+        private static extern int kill(int pid, int signal);
 
         private static object Field(object owner, Type type, string name)
         {
@@ -145,18 +149,64 @@ namespace CAN_bootloader_GUI.Tests
         }
 
         [Fact]
-        public void ProgramRefusesARecordWithAWrongChecksum()
+        public void ProgramReportsAFaultyFile()
         {
             OpenDevice();
             OpenSrec("S30900002010DEADBEEF00\nS70500002000DA\n");
             Assert.Equal(new[] { "Error in Checksum", "Error with the Srec File!!!" }, Click("ProgramB"));
+            OpenSrec(S3File.Substring(0, S3File.LastIndexOf('\n')));
+            Assert.Equal(new[] { "Error with the Srec File!!!" }, Click("ProgramB"));
         }
 
         [Fact]
-        public void ProgramWithoutAFileAsksForOne()
+        public void ProgramReportsARecordTheDeviceRefuses()
+        {
+            OpenDevice();
+            OpenSrec(S3File);
+            Click("ProgramB");
+            OpenSrec("S3090000201001020304BC\nS70500002000DA");
+            Assert.Equal(new[] { "Error, no ACK received", "Error with the Srec File!!!" }, Click("ProgramB"));
+        }
+
+        [Fact]
+        public void ProgramAndVerifyWithoutAFileAskForOne()
         {
             OpenDevice();
             Assert.Equal(new[] { "You have to choose a Srec File!!!" }, Click("ProgramB"));
+            Assert.Equal(new[] { "You have to choose a Srec File!!!" }, Click("Verify"));
+        }
+
+        [Fact]
+        public void JobsBeforeOpenCOMSayThePortIsNotOpen()
+        {
+            ((ComboBox)form.Controls["comboBoxCOM"]).SelectedItem = Port;
+            OpenSrec(S3File);
+            foreach (string job in new[] { "MassErase", "ProgramB", "Verify", "Unsecure" })
+            {
+                Assert.Equal(new[] { "Specified port is not open." }, Click(job));
+            }
+        }
+
+        [Fact]
+        public void JobsGiveUpWhenTheDeviceDoesNotAnswer()
+        {
+            OpenDevice();
+            OpenSrec(S3File);
+            int device = int.Parse(Environment.GetEnvironmentVariable("DEVICE_PID"));
+            kill(device, 19);    // SIGSTOP
+            try
+            {
+                foreach (string job in new[] { "MassErase", "ProgramB", "Verify" })
+                {
+                    Assert.Equal(new[] { "The operation has timed out." }, Click(job));
+                }
+            }
+            finally
+            {
+                kill(device, 18);    // SIGCONT
+                Thread.Sleep(1000);
+                ((SerialPort)Field(form, typeof(ProgramButton), "serialPort1")).DiscardInBuffer();    // the late answers
+            }
         }
 
         [Fact]

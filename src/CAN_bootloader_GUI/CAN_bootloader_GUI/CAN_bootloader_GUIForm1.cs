@@ -62,6 +62,7 @@ namespace CAN_bootloader_GUI
                   serialPort1.BaudRate = 115200;
                   serialPort1.DtrEnable = true;	//USB-CDC 
                   serialPort1.RtsEnable = true;
+                  serialPort1.ReadTimeout = 5000;	//ms for the device to answer
               }
               VCOMopen.Enabled = true;
               ProgramB.Enabled = true;
@@ -105,6 +106,10 @@ namespace CAN_bootloader_GUI
             {
                 parseS19(chararray);
 
+            }
+            catch (Exception ex) when (chararray?.Length > 0)
+            {
+                MessageBox.Show(ex is IndexOutOfRangeException ? "Error with the Srec File!!!" : ex.Message);
             }
             catch
             {
@@ -196,12 +201,12 @@ namespace CAN_bootloader_GUI
                             serialPort1.Write(dataarray, 0, sendLength);
                             while (ln < 12)
                             {
-                                ln = serialPort1.BytesToRead;
+                                ln += serialPort1.Read(indata, ln, 12 - ln);
                             }
-                            serialPort1.Read(indata, 0, 12);
                             if (indata[6] != 0x00)
                             {
                                 end = 1;
+                                errorcnt++;
                                 MessageBox.Show("Error, no ACK received");
                             }
                             ln = 0;
@@ -385,11 +390,10 @@ namespace CAN_bootloader_GUI
                     dataarray[i] = 0xAA;
                 }
                 serialPort1.Write(dataarray, 0, 19);
-                while (ln == 0)
+                while (ln < 11 + reclen)
                 {
-                    ln = serialPort1.BytesToRead;
+                    ln += serialPort1.Read(InBuffer, ln, 11 + reclen - ln);
                 }
-                serialPort1.Read(InBuffer, 0, ln);
                 for (i = 0; i < dataarray[13]; i++)//Compare received contents with Srecord information
                 {
                     if (SRecArray[i] != InBuffer[(i + 6)])
@@ -422,12 +426,19 @@ namespace CAN_bootloader_GUI
         private void MassErase_Click(object sender, EventArgs e)
         {
             int ln=0;
-            serialPort1.Write(masserasecmd,0, masserasecmd.Length);
-            while (ln < 12)
+            try
             {
-                ln = serialPort1.BytesToRead;
+                serialPort1.Write(masserasecmd,0, masserasecmd.Length);
+                while (ln < 12)
+                {
+                    ln += serialPort1.Read(indata, ln, 12 - ln);
+                }
             }
-            serialPort1.Read(indata, 0, 12);
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
             if (indata[6] != 0x00)
             {
                 MessageBox.Show("Error, no ACK received");
@@ -440,12 +451,30 @@ namespace CAN_bootloader_GUI
 
         private void Unsecure_Click(object sender, EventArgs e)
         {
-            serialPort1.Write(unsecurecmd,0,unsecurecmd.Length);
+            try
+            {
+                serialPort1.Write(unsecurecmd,0,unsecurecmd.Length);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void Verify_Click(object sender, EventArgs e)
         {
-            verify(chararray);
+            try
+            {
+                verify(chararray);
+            }
+            catch (Exception ex) when (chararray?.Length > 0)
+            {
+                MessageBox.Show(ex is IndexOutOfRangeException ? "Error with the Srec File!!!" : ex.Message);
+            }
+            catch
+            {
+                MessageBox.Show("You have to choose a Srec File!!!");
+            }
         }
 
 
