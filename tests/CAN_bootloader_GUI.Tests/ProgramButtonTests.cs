@@ -163,7 +163,7 @@ namespace CAN_bootloader_GUI.Tests
         {
             OpenDevice();
             OpenSrec(S3File);
-            Click("ProgramB");
+            Assert.Equal(new[] { "Succesfully programmed!!!" }, Click("ProgramB"));
             OpenSrec("S3090000201001020304BC\nS70500002000DA");
             Assert.Equal(new[] { "Error, no ACK received", "Error with the Srec File!!!" }, Click("ProgramB"));
         }
