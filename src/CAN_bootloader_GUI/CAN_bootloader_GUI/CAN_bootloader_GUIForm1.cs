@@ -76,8 +76,7 @@ namespace CAN_bootloader_GUI
             portList = System.IO.Ports.SerialPort.GetPortNames();
             for (int i = 0; i < portList.Length; i++)
             {
-                    string str = portList[i];
-                    comboBoxCOM.Items.Add((object)str); 
+                    comboBoxCOM.Items.Add(portList[i]);
             }
         }
 
