@@ -270,12 +270,9 @@ namespace CAN_bootloader_GUI
             return nibble0;
         }
 
-        public byte GetHexValue(char S19)
+        public byte GetHexValue(char digit)
         {
-            char index;
-            index = S19;
-
-            switch (index)
+            switch (digit)
             {
                 case '0':
                 case '1':
@@ -287,7 +284,7 @@ namespace CAN_bootloader_GUI
                 case '7':
                 case '8':
                 case '9':
-                    return (byte)(S19 - 0x30);
+                    return (byte)(digit - 0x30);
              
                 case 'A':
                 case 'a':
