@@ -96,7 +96,7 @@ namespace CAN_bootloader_GUI
             // 
             // serialPort1
             // 
-            this.serialPort1.BaudRate = 115220;
+            this.serialPort1.BaudRate = 115200;
             // 
             // comboBoxCOM
             // 
